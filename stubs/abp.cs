@@ -1,4 +1,4 @@
-// Stand-in for the ABP packages not served here: only the members this module calls.
+// Stand-in for the ABP packages not served here: the members this module calls.
 using System.Collections.Concurrent;
 using AutoMapper;
 using Microsoft.Extensions.Configuration;
@@ -117,7 +117,7 @@ namespace Volo.Abp.AutoMapper
 
     public static class AbpAutoMapperServiceCollectionExtensions
     {
-        // One mapper, built from every module's maps, serves all contexts.
+        // One mapper, from every module's maps, serves all contexts.
         public static IServiceCollection AddAutoMapperObjectMapper<TContext>(this IServiceCollection services) =>
             services.AddSingleton(sp => new MapperConfiguration(
                 c => c.AddMaps(sp.GetRequiredService<IOptions<AbpAutoMapperOptions>>().Value.Modules)).CreateMapper());

@@ -13,7 +13,6 @@ public class FilesAppServiceTests
     private readonly IServiceProvider _services;
     private readonly IFilesAppService _files;
 
-    // Starts the module as the example does, plus a tenant.
     public FilesAppServiceTests()
     {
         var application = AbpApplicationFactory.Create<filemanagementApplicationModule>(options =>
@@ -58,11 +57,8 @@ public class FilesAppServiceTests
         Task<FileUploadDto> UploadAsync() => _files.Upload(new RemoteStreamContent(new MemoryStream([1, 2]), "a", "text/csv"));
         var upload = await UploadAsync();
         Assert.Matches(@"^\./Uploads/[\w-]{36}\.blob$", upload.FileName);
-        foreach (var path in new[] { "./Uploads/../a.blob", "./UploadsX/a.blob" })
-        {
-            var outside = await CreateAsync("a", path);
+        foreach (var outside in new[] { await CreateAsync("a", "./Uploads/../a"), await CreateAsync("a", "./UploadsX/a") })
             await Assert.ThrowsAsync<EntityNotFoundException>(() => _files.DownloadFile(outside));
-        }
         var id = await CreateAsync("a", upload.FileName);
         Assert.Equal([1, 2], (await _files.DownloadFile(id)).Item2);
         Assert.Equal(upload.FileName, await _files.GetFilePathAsync(id));
@@ -71,5 +67,6 @@ public class FilesAppServiceTests
         using (_services.GetRequiredService<ICurrentTenant>().Change(TenantId))
             upload = await UploadAsync();
         Assert.StartsWith($"./Uploads/t{TenantId}/", upload.FileName);
+        Assert.Equal([1, 2], (await _files.DownloadFile(await CreateAsync("a", upload.FileName))).Item2);
     }
 }
