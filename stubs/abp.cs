@@ -134,7 +134,7 @@ namespace Volo.Abp.Application
 {
     public class AbpDddApplicationModule : AbpModule
     {
-        // In ABP, Autofac's property injection sets LazyServiceProvider.
+        // Sets LazyServiceProvider, as Autofac's property injection does in ABP.
         public override void PostConfigureServices(ServiceConfigurationContext context)
         {
             var services = context.Services.AddSingleton(typeof(IRepository<,>), typeof(InMemoryRepository<,>));
