@@ -48,7 +48,7 @@ public class FilesAppServiceTests
         Assert.Equal([alpha], await ListAsync(new() { Ids = [alpha] }));
         Assert.Equal([beta], await ListAsync(new() { Code = " bET " }));
         Assert.Equal([alpha], await ListAsync(new() { Description = "ALPHA NO" }));
-        Assert.Equal(2, (await ListAsync(new() { Code = " ", Ids = [Guid.Empty, alpha] })).Length);
+        Assert.Equal([alpha], await ListAsync(new() { Code = " ", Ids = [Guid.Empty, alpha] }));
     }
 
     [Fact]
@@ -62,7 +62,7 @@ public class FilesAppServiceTests
         var id = await CreateAsync("a", upload.FileName);
         Assert.Equal([1, 2], (await _files.DownloadFile(id)).Item2);
         Assert.Equal(upload.FileName, await _files.GetFilePathAsync(id));
-        Assert.Equal(new Dictionary<Guid, string> { [id] = "text/csv" }, await _files.GetFilesContentTypeAsync([id]));
+        Assert.Equal(new Dictionary<Guid, string> { [id] = "text/csv" }, await _files.GetFilesContentTypeAsync([Guid.Empty, id]));
         Assert.Empty(await _files.GetFilesContentTypeAsync([]));
         using (_services.GetRequiredService<ICurrentTenant>().Change(TenantId))
             upload = await UploadAsync();

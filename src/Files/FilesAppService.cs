@@ -34,7 +34,7 @@ namespace gardenor.lims.filemanagement.Files;
             return (await base.CreateFilteredQueryAsync(input).ConfigureAwait(false))
                 .WhereIf(input.DatetimeFrom.HasValue, x => x.CreationTime >= input.DatetimeFrom)
                 .WhereIf(input.DatetimeTo.HasValue, x => x.CreationTime <= input.DatetimeTo)
-                .WhereIf(input.Ids != null && input.Ids.Length > 0 && input.Ids[0] != Guid.Empty, x => input.Ids.Contains(x.Id))
+                .WhereIf(input.Ids != null && input.Ids.Length > 0, x => input.Ids.Contains(x.Id))
                 .WhereIf(!string.IsNullOrWhiteSpace(input.Description), x => x.Description.ToLower().Trim().Contains(input.Description.ToLower().Trim()))
                 .WhereIf(!string.IsNullOrWhiteSpace(input.Code), x => x.Code.ToLower().Trim().Contains(input.Code.ToLower().Trim()));
         }
