@@ -82,9 +82,7 @@ namespace gardenor.lims.filemanagement.Files;
             {
                 throw new EntityNotFoundException(typeof(FilesEntity), id);
             }
-            byte[] bFiles = null;
-            bFiles = System.IO.File.ReadAllBytes(file.FilePath);
-            return new Tuple<FilesDto, byte[]>(file, bFiles);
+            return new Tuple<FilesDto, byte[]>(file, File.ReadAllBytes(file.FilePath));
         }
 
         private static bool IsInUploadsFolder(string path)
