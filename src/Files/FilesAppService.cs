@@ -105,11 +105,11 @@ namespace gardenor.lims.filemanagement.Files;
             // An empty id array returns at once, because the filter would ignore it and return
             // every file.
             if (ids.Count() == 0) return dictionaryResult;
-            var filesQuery = (await CreateFilteredQueryAsync(new GetFilesListDto { Ids = ids }).ConfigureAwait(false)).ToList();
-            foreach (var content in filesQuery)
+            var files = (await CreateFilteredQueryAsync(new GetFilesListDto { Ids = ids }).ConfigureAwait(false)).ToList();
+            foreach (var file in files)
             {
                 // Add throws if an id appears twice, but the query yields each entity once.
-                dictionaryResult.Add(content.Id, content.ContentType);
+                dictionaryResult.Add(file.Id, file.ContentType);
             }
             return dictionaryResult;
         }
